@@ -196,7 +196,7 @@ namespace MelvaTor
                 catch (HttpRequestException httpEx) when (attempt < maxAttempts)
                 {
                     // network-level failure (DNS, connection reset...) -> backoff then retry
-                    AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_NetworkError_Retry_fmt","Opération échouée, nouvelle tentative ({0}/{1}) …"), attempt, maxAttempts));
+                    AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_NetworkErrorRetry_fmt","Opération échouée, nouvelle tentative ({0}/{1}) …"), attempt, maxAttempts));
                     await Task.Delay(GetRetryDelay(null, attempt), token);
                     continue;
                 }
@@ -208,7 +208,7 @@ namespace MelvaTor
                 {
                     if (attempt < maxAttempts)
                     {
-                        AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_ServerError_Retry_fmt", "Erreur serveur {0}, nouvelle tentative ({1}/{2}) …"), code, attempt, maxAttempts));
+                        AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_ServerBusyRetry_fmt", "Erreur serveur {0}, nouvelle tentative ({1}/{2}) …"), code, attempt, maxAttempts));
                         // honor Retry-After if present
                         await Task.Delay(GetRetryDelay(response, attempt), token);
                         continue;
