@@ -112,13 +112,15 @@ namespace MelvaTor
 
             try
             {
-                await DownloadWithProgressHttpAsync(
+                bool downloaded = await DownloadWithProgressHttpAsync(
                     url: DOWNLOAD_URL,
                     destinationFile: _tempDownloadPath,
                     token: _cts.Token
                 );
 
                 _isDownloading = false;
+                if (!downloaded)
+                    return; // status and Retry already set by the download
                 AppendDetail(LocalizationManager.T("Log_DownloadCompleted", "Download completed successfully."));
 
                 UpdateStatus(LocalizationManager.T("Dl_Verifying", "Verifying file…"));
@@ -167,7 +169,7 @@ namespace MelvaTor
             }
         }
 
-        private async Task DownloadWithProgressHttpAsync(string url, string destinationFile, CancellationToken token)
+        private async Task<bool> DownloadWithProgressHttpAsync(string url, string destinationFile, CancellationToken token)
         {
             var directory = Path.GetDirectoryName(destinationFile);
             if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
@@ -217,7 +219,7 @@ namespace MelvaTor
                     AppendDetail(LocalizationManager.T("Log_RetriesExhausted", "Tous les essais ont été infructueux. Affichage, de la page de diagnostique. Aidez-nous à améliorer le téléchargement en choisissant ‘Envoyer un rapport’."));
                     UpdateStatus(LocalizationManager.T("Dl_RetriesExhausted", "Erreur durant le téléchargement du programme d'install. Aidez-nous à améliorer le téléchargement en choisissant ‘Envoyer un rapport’."));
                     RetryButton.Visibility = Visibility.Visible;
-                    return;
+                    return false;
                 }
                 else if (!response.IsSuccessStatusCode)
                 {
@@ -225,7 +227,7 @@ namespace MelvaTor
                     AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_HttpError", "Erreur HTTP {0}."), response.StatusCode));
                     UpdateStatus(LocalizationManager.T("Dl_HttpFailed", "Erreur lors du téléchargement du fichier. Cliquez sur ‘Réessayer’ pour relancer la tentative."));
                     RetryButton.Visibility = Visibility.Visible;
-                    return;
+                    return false;
                 }
 
                 using (response)
@@ -264,7 +266,7 @@ namespace MelvaTor
 
                 // success
                 AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_DownloadTook_fmt", "Téléchargement terminé en {0:F1}s."), sw.Elapsed.TotalSeconds));
-                return;
+                return true;
             }
 
             // out of loop must be unreachable because we always return or throw
@@ -404,6 +406,7 @@ namespace MelvaTor
                 {
                     int percent = (int)Math.Round(read * 100.0 / total);
                     PercentText.Text = $"{percent}%";
+                    MainProgress.Value = percent;
                 }
                 else
                 {
