@@ -118,9 +118,11 @@ namespace MelvaTor
                     token: _cts.Token
                 );
 
-                _isDownloading = false;
                 if (!downloaded)
+                {
+                    _isDownloading = false;
                     return; // status and Retry already set by the download
+                }
                 AppendDetail(LocalizationManager.T("Log_DownloadCompleted", "Download completed successfully."));
 
                 UpdateStatus(LocalizationManager.T("Dl_Verifying", "Verifying file…"));
@@ -128,6 +130,8 @@ namespace MelvaTor
                 var extractDir = GetExtractDir();
                 AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_ExtractingTo_fmt", "Extracting to: {0}"), extractDir));
                 await ExtractZipAsync(_tempDownloadPath, extractDir);
+                _cts.Token.ThrowIfCancellationRequested(); // Cancel clicked while verifying or extracting
+                _isDownloading = false;
 
                 // delete the downloaded zip after successful extraction
                 try
@@ -211,6 +215,7 @@ namespace MelvaTor
                     if (attempt < maxAttempts)
                     {
                         AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_ServerBusyRetry_fmt", "Erreur serveur {0}, nouvelle tentative ({1}/{2}) …"), code, attempt, maxAttempts));
+                        response.Dispose(); // the headers stay readable
                         // honor Retry-After if present
                         await Task.Delay(GetRetryDelay(response, attempt), token);
                         continue;
@@ -219,6 +224,7 @@ namespace MelvaTor
                     AppendDetail(LocalizationManager.T("Log_RetriesExhausted", "Tous les essais ont été infructueux. Affichage, de la page de diagnostique. Aidez-nous à améliorer le téléchargement en choisissant ‘Envoyer un rapport’."));
                     UpdateStatus(LocalizationManager.T("Dl_RetriesExhausted", "Erreur durant le téléchargement du programme d'install. Aidez-nous à améliorer le téléchargement en choisissant ‘Envoyer un rapport’."));
                     RetryButton.Visibility = Visibility.Visible;
+                    response.Dispose();
                     return false;
                 }
                 else if (!response.IsSuccessStatusCode)
@@ -227,6 +233,7 @@ namespace MelvaTor
                     AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_HttpError", "Erreur HTTP {0}."), response.StatusCode));
                     UpdateStatus(LocalizationManager.T("Dl_HttpFailed", "Erreur lors du téléchargement du fichier. Cliquez sur ‘Réessayer’ pour relancer la tentative."));
                     RetryButton.Visibility = Visibility.Visible;
+                    response.Dispose();
                     return false;
                 }
 
@@ -375,8 +382,10 @@ namespace MelvaTor
 
         private void UpdateStats(long read, long total, TimeSpan elapsed)
         {
-            // speed calculated between 2 ticks (~100–200ms)
+            // speed calculated between 2 ticks (at least 100 ms apart; the last chunk always counts)
             var now = DateTime.UtcNow;
+            if ((now - _lastTick).TotalSeconds < 0.1 && read != total)
+                return;
             double deltaBytes = read - _lastBytes;
             double deltaSeconds = Math.Max(0.1, (now - _lastTick).TotalSeconds);
             double bytesPerSec = deltaBytes / deltaSeconds;
