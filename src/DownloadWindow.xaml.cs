@@ -53,8 +53,8 @@ namespace MelvaTor
             Closing += DownloadWindow_Closing;
 
             // expander headers localized on toggle
-            this.DetailsExpander.Expanded += (_, __) => DetailsExpander.Header = LocalizationManager.T("Dl_HideDetails", "Hide details");
-            this.DetailsExpander.Collapsed += (_, __) => DetailsExpander.Header = LocalizationManager.T("Dl_ShowDetails", "Show details");
+            DetailsExpander.Expanded += (_, __) => DetailsExpander.Header = LocalizationManager.T("Dl_HideDetails", "Hide details");
+            DetailsExpander.Collapsed += (_, __) => DetailsExpander.Header = LocalizationManager.T("Dl_ShowDetails", "Show details");
         }
 
         private void DownloadWindow_Loaded(object sender, RoutedEventArgs e)
@@ -180,11 +180,9 @@ namespace MelvaTor
                 Directory.CreateDirectory(directory);
 
             const int maxAttempts = 6;          // 1 initial + 5 retries
-            var request = new HttpRequestMessage(HttpMethod.Get, url);
 
             var sw = Stopwatch.StartNew();
-            int attempt = 0;
-            for (attempt = 1; attempt <= maxAttempts; attempt++)
+            for (int attempt = 1; attempt <= maxAttempts; attempt++)
             {
                 // Inform UI
                 if (attempt == 1)
@@ -192,14 +190,14 @@ namespace MelvaTor
                 else
                     UpdateStatus(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Dl_Retrying", "Nouvelle tentative {0}/{1}…"), attempt, maxAttempts));
 
-                request = new HttpRequestMessage(HttpMethod.Get, url);
+                var request = new HttpRequestMessage(HttpMethod.Get, url);
 
                 HttpResponseMessage response = null;
                 try
                 {
                     response = await _http.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token);
                 }
-                catch (HttpRequestException httpEx) when (attempt < maxAttempts)
+                catch (HttpRequestException) when (attempt < maxAttempts)
                 {
                     // network-level failure (DNS, connection reset...) -> backoff then retry
                     AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_NetworkErrorRetry_fmt","Opération échouée, nouvelle tentative ({0}/{1}) …"), attempt, maxAttempts));
@@ -250,7 +248,7 @@ namespace MelvaTor
                     UpdateStatus(LocalizationManager.T("Dl_Downloading", "Downloading TORVADOR BelneLin SYVEREL™ Tools installer…"));
                     AppendDetail(LocalizationManager.T("Log_DownloadStarted", "Download started…"));
                     if (totalBytes > 0)
-                        AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_ContentSize_fmt", "Content length: {0} MB"), (totalBytes / 1024d / 1024d).ToString("F2", CultureInfo.InvariantCulture)));
+                        AppendDetail(string.Format(CultureInfo.InvariantCulture, LocalizationManager.T("Log_ContentSize_fmt", "Content length: {0} MB"), ToMB(totalBytes).ToString("F2", CultureInfo.InvariantCulture)));
                     else
                         SetIndeterminate();
 
@@ -527,7 +525,7 @@ namespace MelvaTor
 
                 // ensure .NET 8 is installed, if not, install it
                 UpdateStatus(LocalizationManager.T("DotNet_Checking", "Checking for .NET 8…"));
-                bool dotNetOk = await MelvaTor.Helpers.DotNetHelper.EnsureDotNet8Installed(AppendDetailAsync);
+                bool dotNetOk = await DotNetHelper.EnsureDotNet8Installed(AppendDetailAsync);
                 if (!dotNetOk)
                 {
                     AppendDetail(LocalizationManager.T("DotNet_InstallFailed", "Failed to install .NET 8. Please download it manually:"));
