@@ -7,8 +7,6 @@ using System.Windows.Controls;
 
 namespace MelvaTor
 {
-    // Partial class: XAML -> ce .cs
-
     public partial class MainWindow : Window
     {
         public MainWindow()
@@ -49,7 +47,7 @@ namespace MelvaTor
                 var selected = (LanguageCombo.SelectedItem as ComboBoxItem)?.Tag as string ?? "en-US";
                 SaveLanguage(selected);
 
-                Application.Current.Properties["Lang"] = selected; // optionnel
+                Application.Current.Properties["Lang"] = selected;
                 Application.Current.Properties["LangAccepted"] = true;
 
                 // Enchaîne sur la fenêtre de téléchargement

@@ -1,5 +1,5 @@
 using System.Globalization;
-using System.Resources; // usings en premier
+using System.Resources;
 
 namespace MelvaTor.Helpers
 {
